@@ -288,6 +288,7 @@ public class KnifeControl : MonoBehaviour {
         slice.transform.position = new Vector3(_startPos - _length/2f + _length + 0.03f, 3.6f, -0.49f);
         slice.GetComponentInChildren<CutSliceControl>().SetPerfectCut(perfectCutCount);
         linkedBase.GetComponent<Base>().linkedCutSlice = slice;
+        PlaySceneManager.instance.ChangeBgColor(linkedBase.GetComponent<Base>().color);
     }
 
     /// <summary>

@@ -5,13 +5,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using App;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Purchasing;
 using UnityEngine.PostProcessing;
 
 using MoreMountains.NiceVibrations;
 
-using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 
 public class PlaySceneManager : MonoBehaviour
@@ -750,9 +748,9 @@ public class PlaySceneManager : MonoBehaviour
             yield return null;
         }
 
-        // The new color is saved only after the fade finishes. A fade that is stopped partway
+        // The new background is saved only after the fade finishes. A fade that is stopped partway
         // leaves the previous color saved.
-        GameManager.instance.SetLastBgColor(toColorStr);
+        GameManager.instance.SetLastBgColor(GameManager.instance.GetBackground(toColorStr));
     }
 
     //settings panel..................................................................
@@ -1019,6 +1017,8 @@ public class PlaySceneManager : MonoBehaviour
 
     public void RefreshUI()
     {
+        gameOverTopScoreText.text = GameManager.instance.maxScore.ToString();
+        gameOverDiamondsText.text = GameManager.instance.diamonds.ToString();
     }
 
     public GameObject missionsButtonActionIndicator;

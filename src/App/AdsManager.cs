@@ -174,7 +174,7 @@ namespace App {
 				// Cleared first so that one finished ad grants its reward once.
 				runCallback = false;
 				Debug.Log("The ad was successfully shown. Reward.");
-				if(adType == AdType.DiamondsForNoMoney) {
+				if(adType == AdType.Diamonds) {
 					Debug.Log("HandleShowResult for Diamonds");
 				} 
 				if(adType == AdType.Rewind) {
