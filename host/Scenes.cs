@@ -288,7 +288,7 @@ namespace Host
             Button("MainMenuButton", over.transform, play.MainMenu);
             Image settingsButton = Button("SettingsButton", over.transform, play.ToggleSettingsPanel).GetComponent<Image>();
             Image missionsButton = Button("MissionsButton", over.transform, play.OpenMissionsPanel).GetComponent<Image>();
-            GameObject missionsIndicator = Ui("MissionsIndicator", missionsButton.transform);
+            GameObject missionsIndicator = Ui("MissionsIndicator", missionsButton.transform, false);
             Image noAdsButton = Button("NoAdsButton", over.transform, play.BuyNoAds).GetComponent<Image>();
             Button("RestoreButton", over.transform, play.RestorePurchases);
             GameObject adForDiamonds = Button("AdForDiamondsButton", over.transform, play.ShowDiamonsAd).gameObject;

@@ -111,13 +111,20 @@ public abstract class GameTest : IDisposable
         Until(() => !knife.addedSpeed, 5f);
     }
 
+    /// <summary>Lets the knife miss the line and skips the rewind, if offered: the game-over screen.</summary>
+    protected void MissAndSkip()
+    {
+        Until(() => Active("Canvas/RewindScreen") || Active("Canvas/GameOverScreen"), 90f);
+        if (Active("Canvas/RewindScreen")) Do("click SkipRewindButton");
+    }
+
     /// <summary>Holds the camera so that the knife stands at x, taps, and waits for the cut there.</summary>
     protected void ChopAt(float x)
     {
         KnifeControl knife = Knife;
         CameraMovement camera = Camera.main.GetComponent<CameraMovement>();
         camera.speed = 0f;
-        camera.transform.position += new Vector3(x - knife.transform.position.x, 0f, 0f);
+        camera.transform.position = new Vector3(x, camera.transform.position.y, camera.transform.position.z);
         Until(() => knife.allowInput && !knife.addedSpeed);
         Do("tap");
         Until(() => !knife.addedSpeed, 5f);
