@@ -240,6 +240,7 @@ namespace Host
             walls.AddComponent<Rigidbody>();
             GameObject cutLine = Obj("CutLine");
             Mesh(cutLine, "cutLine", Color.white);
+            cutLine.AddComponent<Flash>();
             GameObject cutLineMax = Obj("CutLineMax");
             cutLineMax.transform.localScale = new Vector3(0.7f, 20f, 1f);
             Mesh(cutLineMax, "cutLineMax", Color.white);

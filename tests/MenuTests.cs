@@ -149,7 +149,7 @@ public class MenuTests : GameTest
     public void NoAdsGoesToTheStoreWhichAnswersUnpaidUntilItDelivers()
     {
         StartInMenu();
-        Do("click NoAdsButton", "click SettingsButton", "wait 0.3", "click RestoreButton");
+        Do("click NoAdsButton");
         Assert.Equal(1, Logged("Store: purchase of noads not paid"));
         Assert.Equal(0, Game.noads);
 

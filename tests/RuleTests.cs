@@ -242,10 +242,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void StoreAnswersUnpaidUnlessTheTestMarksTheProductPaid()
+    public void RestoreDeliversNothingUnlessTheTestMarksTheProductPaid()
     {
         StartInMenu();
-        Do("click SettingsButton", "wait 0.3", "click RestoreButton", "click NoAdsButton");
+        Do("click SettingsButton", "wait 0.3", "click RestoreButton");
         Assert.Equal(1, Logged("Store: restore delivered 0 product(s)"));
         Assert.Equal(0, Game.noads);
 

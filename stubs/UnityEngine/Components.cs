@@ -63,7 +63,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material[] shared = new Material[1];
         bool ownsMaterials;
 

@@ -297,7 +297,5 @@ namespace UnityEngine
         public void CancelInvoke() { EngineLoop.invokes.RemoveAll(i => i.owner == this); }
 
         public void CancelInvoke(string methodName) { EngineLoop.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }
