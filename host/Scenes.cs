@@ -103,12 +103,7 @@ namespace Host
             SettingsButtons(settingsPanel.transform, menu.ToggleSound, menu.ToggleVibration);
             Button("RestoreButton", settingsPanel.transform, menu.RestorePurchases);
 
-            GameObject missionsPanel = Ui("MissionsPanel", canvas);
-            GameObject sizeUpMission = Mission("SizeUpMission", missionsPanel.transform, menu.CompleteSizeUpMission, menu.UnlockSizeUpMission);
-            GameObject perfectMission = Mission("PerfectMission", missionsPanel.transform, menu.CompletePerfectTargetMission, menu.UnlockPerfectTargetMission);
-            GameObject scoreMission = Mission("ScoreMission", missionsPanel.transform, menu.CompleteGameScoreCountMission, menu.UnlockGameScoreCountMission);
-            Button("CloseMissionsButton", missionsPanel.transform, menu.CloseMissionsPanel);
-            missionsPanel.SetActive(false);
+            var (missionsPanel, sizeUpMission, perfectMission, scoreMission) = MissionsPanel(canvas, menu);
 
             GameObject skinsPanel = KnifeSkinsPanel(canvas, menu);
 
@@ -297,12 +292,7 @@ namespace Host
             GameObject settingsPanel = Ui("SettingsPanel", canvas, false);
             SettingsButtons(settingsPanel.transform, play.ToggleSound, play.ToggleVibration);
 
-            GameObject missionsPanel = Ui("MissionsPanel", canvas);
-            GameObject sizeUpMission = Mission("SizeUpMission", missionsPanel.transform, play.CompleteSizeUpMission, play.UnlockSizeUpMission);
-            GameObject perfectMission = Mission("PerfectMission", missionsPanel.transform, play.CompletePerfectTargetMission, play.UnlockPerfectTargetMission);
-            GameObject scoreMission = Mission("ScoreMission", missionsPanel.transform, play.CompleteGameScoreCountMission, play.UnlockGameScoreCountMission);
-            Button("CloseMissionsButton", missionsPanel.transform, play.CloseMissionsPanel);
-            missionsPanel.SetActive(false);
+            var (missionsPanel, sizeUpMission, perfectMission, scoreMission) = MissionsPanel(canvas, play);
 
             GameObject privacyPanel = Ui("PrivacyPolicyPanel", canvas, false);
             Button("PolicyButton", privacyPanel.transform, play.OpenPrivacyPolicy);
