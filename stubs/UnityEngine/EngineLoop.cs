@@ -142,9 +142,7 @@ namespace UnityEngine
 
             foreach (Object o in toDestroy.ToArray()) DestroyNow(o);
             toDestroy.Clear();
-            objects.RemoveAll(o => o.destroyed);
-            behaviours.RemoveAll(b => b.destroyed);
-            colliders.RemoveAll(c => c.destroyed);
+            Compact();
 
             if (pendingScene != null) LoadPendingScene(pendingScene);
         }
@@ -161,11 +159,7 @@ namespace UnityEngine
             pendingScene = null;
             foreach (GameObject go in objects)
                 if (!go.destroyed && go.transform.root.gameObject.dontDestroy == false) MarkDestroyed(go);
-            objects.RemoveAll(o => o.destroyed);
-            behaviours.RemoveAll(b => b.destroyed);
-            colliders.RemoveAll(c => c.destroyed);
-            coroutines.RemoveAll(c => c.done);
-            invokes.RemoveAll(i => i.owner.destroyed);
+            Compact();
             activeScene = name;
             levelTime = 0;
             Print("Scene: " + name);
@@ -175,6 +169,14 @@ namespace UnityEngine
             // Objects made by the scene wake only now, in the order they were made.
             foreach (GameObject go in objects.ToArray())
                 if (!go.destroyed && go.activeInHierarchy) WakeObject(go);
+        }
+
+        /// <summary>Drops destroyed objects from the registries; their coroutines and invokes went with them.</summary>
+        static void Compact()
+        {
+            objects.RemoveAll(o => o.destroyed);
+            behaviours.RemoveAll(b => b.destroyed);
+            colliders.RemoveAll(c => c.destroyed);
         }
 
         internal static void Register(Component c)
