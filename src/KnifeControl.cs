@@ -223,8 +223,8 @@ public class KnifeControl : MonoBehaviour {
             #pragma warning restore
             s_psm.currentWallForSlice.transform.position = newPos2;
             // After a perfect cut the next start is the ideal line, which hides the small
-            // shortfall; otherwise it is the real knife position.
-            previousCutPos = (belowMaxLine) ? previousCutPos + widthLeft : transform.position.x;    
+            // shortfall; otherwise it is the end of the cut as made (at least 1.5 on).
+            previousCutPos = (belowMaxLine) ? previousCutPos + widthLeft : previousCutPos + cutLength;    
             SetNextTarget();
             PlatformControl.instance.SpawnNewPlatform();
             PlatformControl.instance.currPlatformXPos = PlatformControl.instance.currPlatformXPos + widthLeft;

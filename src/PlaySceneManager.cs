@@ -313,8 +313,11 @@ public class PlaySceneManager : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             // GameOver runs before leaving, so the score, diamonds and analytics for the round are
-            // still saved when Escape is pressed.
-            GameOver();
+            // still saved when Escape is pressed, once: not again when the game is already over.
+            if (!gameOver)
+            {
+                GameOver();
+            }
             SceneManager.LoadScene("MainMenu");
         }
 
@@ -380,19 +383,17 @@ public class PlaySceneManager : MonoBehaviour
 
         GameManager.instance.IncreaseTotalScore(currScore);
 
-        // The knife unlocks use exact equality. They fire only when the running total lands
-        // exactly on 500, 5000 or 15000 after this round's score is added.
-        if(GameManager.instance.totalScore == 500)
+        if(GameManager.instance.totalScore >= 500)
         {
             GameManager.instance.AddKnife("4");
         }
 
-        if (GameManager.instance.totalScore == 5000)
+        if (GameManager.instance.totalScore >= 5000)
         {
             GameManager.instance.AddKnife("8");
         }
 
-        if (GameManager.instance.totalScore == 15000)
+        if (GameManager.instance.totalScore >= 15000)
         {
             GameManager.instance.AddKnife("16");
         }

@@ -30,12 +30,11 @@ public class MenuTests : GameTest
     public void MenuShowsBestScoreAndDiamondsAndEnablesPlayAfterItsIntro()
     {
         Start(("privacyPolicyAccepted", 1), ("Diamonds", 7), ("MaxScore", 42));
-        Do("wait 3.6");
+        Until(() => Scene == "MainMenu");
+        Do("click PlayButton", "wait 1.5");
         Assert.Equal("MainMenu", Scene);
         Assert.Equal("42", TextOf("Canvas/BestScoreText"));
         Assert.Equal("7", TextOf("Canvas/DiamondsText"));
-        Do("click PlayButton", "wait 1.5");
-        Assert.Equal("MainMenu", Scene);
         Assert.Equal(1f, Find("Canvas/SettingsButton").GetComponent<Image>().color.a);
         Do("click PlayButton", "wait 1");
         Assert.Equal("Game", Scene);
@@ -157,6 +156,8 @@ public class MenuTests : GameTest
         Do("click NoAdsButton");
         Assert.Equal(1, Game.noads);
         Assert.Equal(1, Logged("AdMob: banner hidden"));
+        Do("click MissionsButton", "click CloseMissionsButton");
+        Assert.Equal(1, Logged("AdMob: banner shown"));
         Assert.Equal(1, SavedInt("noads"));
 
         StartInMenu();

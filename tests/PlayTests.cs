@@ -100,6 +100,7 @@ public class PlayTests : GameTest
     {
         StartInGame(("totalScore", 499));
         Chop();
+        Chop();
         Do("key Escape", "wait 2");
         Assert.Equal("MainMenu", Scene);
         Assert.True(Game.PlayerOwnsKnife("4"));
@@ -182,6 +183,14 @@ public class PlayTests : GameTest
         Assert.Equal("MainMenu", Scene);
         Assert.Equal(1, SavedInt("MaxScore"));
         Assert.Equal(1, SavedInt("totalScore"));
+
+        StartInGame();
+        Chop();
+        MissAndSkip();
+        Do("key Escape", "wait 0.1");
+        Assert.Equal("MainMenu", Scene);
+        Assert.Equal(1, EngineLoop.log.Count(l => l.StartsWith("Analytics: level_complete")));
+        Assert.Equal(2, SavedInt("totalScore"));
     }
 
     [Fact]

@@ -43,6 +43,9 @@ public class RuleTests : GameTest
         ChopAt(Knife.previousCutPos + 0.5f);
         Assert.Equal(1.5f, Knife.widthLeft);
         Assert.Equal(1.5f, Knife.platforms[Knife.currPlatformIdx].transform.localScale.x);
+        ChopAt(Find("CutLineMax").transform.position.x - 0.2f);
+        Assert.Equal(1, Play.perfectCutCount);
+        Assert.False(Play.gameOver);
     }
 
     [Fact]
@@ -95,9 +98,9 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void KnivesUnlockAtExactSizeUpAndTotalScoreCounts()
+    public void KnivesUnlockAtExactSizeUpCountsAndOnceTheTotalScoreReachesItsMark()
     {
-        StartInGame(("sizeUpCount", 299), ("totalScore", 4998));
+        StartInGame(("sizeUpCount", 299), ("totalScore", 4992));
         ChopAt(Line - 0.5f);
         ChopAt(Line - 2f);
         for (int i = 0; i < 5; i++) ChopAt(Line - 0.5f);
@@ -105,15 +108,15 @@ public class RuleTests : GameTest
         Assert.False(Game.PlayerOwnsKnife("18"));
         Do("key Escape");
         Assert.False(Game.PlayerOwnsKnife("8"));
+        Assert.True(Game.PlayerOwnsKnife("4"));
 
-        StartInGame(("sizeUpCount", 599), ("totalScore", 4993));
+        StartInGame(("sizeUpCount", 599), ("totalScore", 4998));
         ChopAt(Line - 0.5f);
         ChopAt(Line - 2f);
         for (int i = 0; i < 5; i++) ChopAt(Line - 0.5f);
         Assert.True(Game.PlayerOwnsKnife("18"));
         Do("key Escape");
         Assert.True(Game.PlayerOwnsKnife("8"));
-        Assert.False(Game.PlayerOwnsKnife("4"));
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop, which host/ and the tests drive: one Frame() call runs
-// one frame (input, Start, Update, invokes, coroutines, trigger contacts, destroys, a scene load).
+// one frame (Start, input, Update, invokes, coroutines, trigger contacts, destroys, a scene load).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -110,8 +110,6 @@ namespace UnityEngine
             nextKey = KeyCode.None;
             nextClick = null;
 
-            if (click != null && click.isActiveAndEnabled) Run(() => click.onClick.Invoke());
-
             var snapshot = behaviours.ToArray();
             foreach (MonoBehaviour b in snapshot)
             {
@@ -121,6 +119,9 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
+
+            // As the event system does in its Update: input is handled after this frame's Start pass.
+            if (click != null && click.isActiveAndEnabled) Run(() => click.onClick.Invoke());
             foreach (MonoBehaviour b in snapshot)
                 if (!b.destroyed && b.started && b.isActiveAndEnabled) Send(b, "Update");
 

@@ -42,6 +42,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         bool visible;
+        bool destroyed;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
@@ -64,6 +65,7 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            if (destroyed) return;
             if (!visible) Debug.Log("AdMob: banner shown");
             visible = true;
         }
@@ -74,7 +76,7 @@ namespace GoogleMobileAds.Api
             visible = false;
         }
 
-        public void Destroy() { visible = false; }
+        public void Destroy() { visible = false; destroyed = true; }
     }
 
     public class InterstitialAd
