@@ -222,9 +222,9 @@ public class KnifeControl : MonoBehaviour {
             Vector3 newPos2 = new Vector3(s_psm.currentWallForSlice.transform.position.x + cutLength, s_psm.currentWallForSlice.transform.position.y, s_psm.currentWallForSlice.transform.position.z);
             #pragma warning restore
             s_psm.currentWallForSlice.transform.position = newPos2;
-            // After a perfect cut the next start is the ideal line, which hides the small
-            // shortfall; otherwise it is the end of the cut as made (at least 1.5 on).
-            previousCutPos = (belowMaxLine) ? previousCutPos + widthLeft : previousCutPos + cutLength;    
+            // The next start is where the wall now stands: the ideal line after a perfect cut, which
+            // hides the small shortfall, and at least 1.5 on after a short one.
+            previousCutPos = previousCutPos + cutLength;    
             SetNextTarget();
             PlatformControl.instance.SpawnNewPlatform();
             PlatformControl.instance.currPlatformXPos = PlatformControl.instance.currPlatformXPos + widthLeft;
