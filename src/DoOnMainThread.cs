@@ -1,18 +1,19 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 public class DoOnMainThread : MonoBehaviour {
 	/// <summary>
 	/// Update runs the queued actions in order on the main thread. The loop also runs actions that
-	/// are queued while it drains.
+	/// are queued while it drains. The queue is safe to fill from other threads.
 	/// </summary>
-	public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+	public static readonly ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
 
 	public virtual void Update() {
 		// dispatch stuff on main thread
-		while (ExecuteOnMainThread.Count > 0) {
-			ExecuteOnMainThread.Dequeue().Invoke ();
+		Action action;
+		while (ExecuteOnMainThread.TryDequeue (out action)) {
+			action.Invoke ();
 		}
 	}
 }

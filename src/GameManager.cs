@@ -374,10 +374,9 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The array joined here already starts with "1", and the reload prepends "1" again, so the
-    /// saved string gains a leading "1" on every purchase. For example, owning ["1","3"] and adding
-    /// "5" saves "1,3,5" and reloads as ["1","1","3","5"]. Ownership checks still work because they
-    /// only test membership.
+    /// The id is appended to the saved string, which never holds the "1" that the reload
+    /// prepends. For example, owning ["1","3"] and adding "5" saves "3,5" and reloads as
+    /// ["1","3","5"].
     /// </summary>
     public void AddKnife(string id)
     {
@@ -388,7 +387,8 @@ public class GameManager : MonoBehaviour
             instance.SetGotKnife(1);
             // Nothing here calls PlayerPrefs.Save, so persistence depends on the caller or on a
             // normal shutdown.
-            PlayerPrefs.SetString("AvailableKnifes", String.Join(",", availableKnifes) + "," + id);
+            string savedKnifes = PlayerPrefs.GetString("AvailableKnifes");
+            PlayerPrefs.SetString("AvailableKnifes", ((savedKnifes.Length > 0) ? (savedKnifes + ",") : "") + id);
             availableKnifes = ((PlayerPrefs.GetString("AvailableKnifes").Length > 0) ? ("1," + PlayerPrefs.GetString("AvailableKnifes")) : "1").Split(',');
         }
     }

@@ -54,10 +54,9 @@ public class KnifeSinMovement : MonoBehaviour {
     }  
 
     public void CalcNewFreq() {
-        // Phase is matched using timeSinceLevelLoad, while Update uses timeSinceStart; the match
-        // therefore only holds when both clocks agree.
-        float oldPos = (Time.timeSinceLevelLoad * _frequency + phase) % (Mathf.PI * 2f);
-        float newPos = Time.timeSinceLevelLoad * frequency % (Mathf.PI * 2f);
+        // Phase is matched on timeSinceStart, the clock Update uses.
+        float oldPos = (timeSinceStart * _frequency + phase) % (Mathf.PI * 2f);
+        float newPos = timeSinceStart * frequency % (Mathf.PI * 2f);
         phase = oldPos - newPos;
         _frequency = frequency;
     }

@@ -101,7 +101,7 @@ public class TrailSinMovement : MonoBehaviour {
     /// </summary>
     public void InvertPhase()
     {
-        phase = Mathf.PI - (2 * frequency * timeSinceStart) - phase;
+        phase = Mathf.PI - (2 * _frequency * timeSinceStart) - phase;
     }
 
     public void UpdateColorIndicators()

@@ -35,6 +35,10 @@ public class UIParticles : MonoBehaviour {
         foreach (var particle in particlesInUse)
             particle.GetComponent<RectTransform>().SetParent(particleParent);
 
+        // As in StopUIParticles, a star still fading would call Free after the pool is rebuilt.
+        foreach (var particle in particlesInUse)
+            particle.StopFade();
+
         particles.Clear();
         particlesInUse.Clear();
 

@@ -26,6 +26,8 @@ public class Walls : MonoBehaviour {
 
     public void BringWallsOut()
     {
+        // A slide-in still running would move the walls too and show the cut lines again.
+        StopCoroutine("BringInWalls");
         StartCoroutine("BringWallsOutCoroutine");
     }
 

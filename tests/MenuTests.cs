@@ -24,6 +24,17 @@ public class MenuTests : GameTest
         Assert.Equal("MainMenu", Scene);
         Assert.Equal(7, Game.diamonds);
         Assert.Equal(42, Game.maxScore);
+
+        // Actions queued from other threads while the main thread drains are all run, once.
+        int ran = 0;
+        var workers = Enumerable.Range(0, 2).Select(_ => new System.Threading.Thread(() =>
+        {
+            for (int i = 0; i < 1000000; i++) DoOnMainThread.ExecuteOnMainThread.Enqueue(() => ran++);
+        })).ToList();
+        workers.ForEach(worker => worker.Start());
+        while (workers.Any(worker => worker.IsAlive)) EngineLoop.Frame();
+        Do("wait 0.1");
+        Assert.Equal(2000000, ran);
     }
 
     [Fact]
@@ -36,6 +47,13 @@ public class MenuTests : GameTest
         Assert.Equal("42", TextOf("Canvas/BestScoreText"));
         Assert.Equal("7", TextOf("Canvas/DiamondsText"));
         Assert.Equal(1f, Find("Canvas/SettingsButton").GetComponent<Image>().color.a);
+
+        // A new swing speed picks up where the knife stands.
+        Transform swing = Find("MenuKnife").transform;
+        float before = swing.eulerAngles.x;
+        swing.GetComponent<KnifeSinMovement>().frequency = 2.5f;
+        Do("wait 0.0166667");
+        Assert.InRange((swing.eulerAngles.x - before + 540f) % 360f - 180f, -0.2f, 0.2f);
         Do("click PlayButton", "wait 1");
         Assert.Equal("Game", Scene);
     }

@@ -9,7 +9,9 @@ namespace App {
 
 		public void StartFlash() {
 			mat = GetComponent<MeshRenderer>().materials[0];
-			startColor = mat.GetColor("_Color");
+			// While red is showing, the colour kept from the first start stays the start colour.
+			if (isColored == false)
+				startColor = mat.GetColor("_Color");
 			StartCoroutine ("FlashCoroutine");
 		}
 
